@@ -78,13 +78,16 @@ namespace MSLib.Diagnostics
 
         public static void WriteLine(string msg, string serviceName = "NULL", string methodName = "NULL", Level level = Level._2)
         {
-            string temp = string.Format("[{0} ][ {1} ][ {2} ][ MS.{3}.{4}] {5} -End.", PID, DateTime.Now.ToString(), (int)level, serviceName, methodName, msg);
+            string temp = string.Format("[{0}][{1}][{2}][MS.{3}.{4}] {5} -End.", PID, (int)level, DateTime.Now.ToString(), serviceName, methodName, msg);
 
             temp = SetLogData(temp);
 
-            m_nqueue.Enqueue(temp);
-
-            Log4netWrite();
+            // The timers log from pool threads, so the queue is shared
+            lock (m_nqueue)
+            {
+                m_nqueue.Enqueue(temp);
+                Log4netWrite();
+            }
         }
 
         public static void WriteDebugLine(string msg, string serviceName = "NULL", string methodName = "NULL", Level level = Level._2)

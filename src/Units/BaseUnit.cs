@@ -341,10 +341,7 @@ namespace MSLib.Units
     [Serializable]
     public class PtzCtrl : BaseCtrl
     {
-        /// <summary>
-        /// Not marked Serializable, so binary serialization of a PtzCtrl fails if m_lstItem holds
-        /// any items.
-        /// </summary>
+        [Serializable]
         public class ListItem
         {
             public UInt32 m_nIndex;

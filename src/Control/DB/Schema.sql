@@ -1,0 +1,1 @@
+CREATE TABLE NetworkInfo (MasterControlPort INTEGER, StorageControlPort INTEGER);
