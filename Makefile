@@ -33,7 +33,7 @@ test: stubs
 example: stubs
 	dotnet build example -o $(BUILD)/example
 	port=$$(/usr/bin/python3 -c 'import socket; s=socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])'); \
-	mkdir -p $(BUILD)/maildir; \
+	rm -rf $(BUILD)/maildir; \
 	/usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:$$port -c aiosmtpd.handlers.Mailbox $(BUILD)/maildir & smtp=$$!; \
 	sleep 1; \
 	$(RUN_ENV) mono $(BUILD)/example/Example.exe $(BUILD)/example-root 127.0.0.1 $$port; rc=$$?; \
