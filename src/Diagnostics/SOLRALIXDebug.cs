@@ -266,7 +266,6 @@ namespace MSLib.Diagnostics
                         if ((today.Subtract(deleteFile.LastWriteTime)).Days > days)
                         {
                             deleteFile.Delete();
-                            log4net.LogManager.ResetConfiguration();
                         }
                     }
                 }

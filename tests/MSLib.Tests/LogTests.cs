@@ -39,6 +39,29 @@ namespace MSLib.Tests
         }
 
         [Fact]
+        public void OldLogFilesAreDeletedAndLoggingGoesOn()
+        {
+            SOLRALIXDebug.WriteLine("before the clean-up");
+            string old = Root + "Log/Repository/RSServiceManager_old.csv";
+            File.WriteAllText(old, "");
+            File.SetLastWriteTime(old, DateTime.Now.AddDays(-40));
+            string recent = Root + "Log/Repository/RSServiceManager_recent.csv";
+            File.WriteAllText(recent, "");
+            File.SetLastWriteTime(recent, DateTime.Now.AddDays(-3));
+
+            // the clean-up timer runs every 20 seconds
+            for (int i = 0; i < 250 && File.Exists(old); i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.False(File.Exists(old));
+            Assert.True(File.Exists(recent));
+            File.Delete(recent);
+
+            string msg = "after the clean-up " + Guid.NewGuid();
+            SOLRALIXDebug.WriteLine(msg);
+            Assert.Contains(msg, ReadLog());
+        }
+
+        [Fact]
         public void WriteDebugLineGoesToTheDebugListeners()
         {
             StringWriter sw = new StringWriter();
