@@ -27,8 +27,9 @@ stubs: deps
 	ln -sf netsh.exe '$(STUBS)/\netsh.exe'
 
 test: stubs
-	rm -rf $(BUILD)/registry $(BUILD)/timezone.txt $(BUILD)/netsh.log
-	$(RUN_ENV) dotnet test tests/MSLib.Tests
+	rm -rf $(BUILD)/registry $(BUILD)/timezone.txt $(BUILD)/netsh.log $(BUILD)/tmp
+	mkdir -p $(BUILD)/tmp
+	$(RUN_ENV) TMPDIR=$(BUILD)/tmp dotnet test tests/MSLib.Tests
 
 example: stubs
 	dotnet build example -o $(BUILD)/example
