@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using MSLib.Control.Network;
 using Xunit;
@@ -93,10 +92,8 @@ namespace MSLib.Tests
                 "interface ip set address \"Ethernet 2\" static 198.51.100.50 255.255.255.0 198.51.100.1",
                 "interface ip set dns \"Ethernet 2\" static 198.51.100.2",
                 "interface ip add dns \"Ethernet 2\" 198.51.100.3" };
-            // the DNS calls are not waited for
-            for (int i = 0; i < 50 && (!File.Exists(log) || File.ReadAllLines(log).Length < 3); i++)
-                Thread.Sleep(100);
-            Assert.Equal(expected.OrderBy(s => s), File.ReadAllLines(log).OrderBy(s => s));
+            // each netsh call is done before the next starts, and all before the method returns
+            Assert.Equal(expected, File.ReadAllLines(log));
         }
 
         [Fact]
@@ -110,6 +107,7 @@ namespace MSLib.Tests
             Assert.False(NetworkSetting.SetNetworkInfo(Realtek, "198.51.100.50 x", "255.255.255.0", "198.51.100.1", "198.51.100.2"));
             Assert.False(NetworkSetting.SetNetworkInfo(Realtek, "198.51.100.50", "255.255.255.0\"", "198.51.100.1", "198.51.100.2"));
             Assert.False(NetworkSetting.SetNetworkInfo(Realtek, "198.51.100.50", "255.255.255.0", "198.51.100.1 &", "198.51.100.2"));
+            Assert.False(NetworkSetting.SetNetworkInfo("No Such Adapter", "198.51.100.50", "255.255.255.0", "198.51.100.1", "198.51.100.2"));
             Thread.Sleep(300);
             Assert.False(File.Exists(log));
         }

@@ -136,7 +136,7 @@ namespace MSLib.Control.Network
             try
             {
                 string source = GetInterfaceName(source_des);
-                if (source.IndexOf('"') >= 0) return false;
+                if (source == string.Empty || source.IndexOf('"') >= 0) return false;
                 if (!IsSafeArgument(ip_address) || !IsSafeArgument(subnet_mask) || !IsSafeArgument(gateway)) return false;
 
                 ProcessStartInfo psi = new ProcessStartInfo();
@@ -162,12 +162,12 @@ namespace MSLib.Control.Network
                 psi.Arguments = string.Format("interface ip set dns \"{0}\" static {1}", source, network2[0]);
 
                 // セカンダリDNSの設定を行う
-                Process.Start(psi);
+                using (Process p = Process.Start(psi)) p.StandardOutput.ReadToEnd();
                 if (network2.Length >= 2)
                 {
                     if (!IsSafeArgument(network2[1])) return false;
                     psi.Arguments = string.Format("interface ip add dns \"{0}\" {1}", source, network2[1]);
-                    Process.Start(psi);
+                    using (Process p = Process.Start(psi)) p.StandardOutput.ReadToEnd();
                 }
 
                 return true;
