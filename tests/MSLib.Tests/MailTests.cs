@@ -157,6 +157,32 @@ namespace MSLib.Tests
         }
 
         [Fact]
+        public void MailsSentAtOnceKeepTheirOwnServers()
+        {
+            bool done = false;
+            RES_CODE[] toServer = new RES_CODE[20];
+            List<RES_CODE> toNone = new List<RES_CODE>();
+            Thread other = new Thread(() =>
+            {
+                while (!done && toNone.Count < 100000)
+                {
+                    Email mail = NewEmail(m_smtp.Port);
+                    mail.m_strSenderServer = "";
+                    toNone.Add(MailSender.SendMail(mail, true));
+                }
+            });
+            other.Start();
+            for (int i = 0; i < toServer.Length; i++)
+                toServer[i] = MailSender.SendMail(NewEmail(m_smtp.Port), true);
+            done = true;
+            other.Join();
+
+            Assert.All(toServer, res => Assert.Equal(RES_CODE.NOERR, res));
+            Assert.All(toNone, res => Assert.Equal(RES_CODE.ERR_EMAIL_SEND_FAIL, res));
+            Assert.Equal(toServer.Length, Directory.GetFiles(Path.Combine(m_smtp.MailDir, "new")).Length);
+        }
+
+        [Fact]
         public void FailuresBecomeEmailResults()
         {
             Email mail = NewEmail(m_smtp.Port);

@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Mail;
 using System.Net.Mime;
 using System.IO;
+using System.Runtime.CompilerServices;
 
 using MSLib;
 using MSLib.Units;
@@ -14,8 +15,7 @@ namespace MSLib.Network.Mail
 {
     /// <summary>
     /// Sends event and test alert mails over SMTP. Settings live in static fields that each
-    /// SendMail(Email, bool) call overwrites before the inner send, so two calls running at once
-    /// can mix one call's server, port, SSL or credentials into another's message.
+    /// SendMail(Email, bool) call overwrites before the inner send, so those calls run one at a time.
     /// </summary>
     public static class MailSender
     {
@@ -38,6 +38,7 @@ namespace MSLib.Network.Mail
         /// settings into the static fields, then sends. Returns NOERR only when the inner send
         /// reports SUCCESS; every other result becomes ERR_EMAIL_SEND_FAIL.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static RES_CODE SendMail(Email eMail, bool test)
         {
             // Stored in the static property that the inner SendMail checks; a null or blank server
