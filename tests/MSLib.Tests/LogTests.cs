@@ -39,6 +39,17 @@ namespace MSLib.Tests
         }
 
         [Fact]
+        public void LinesLoggedFromManyThreadsAreEachWrittenOnce()
+        {
+            string tag = "thread " + Guid.NewGuid();
+            System.Threading.Tasks.Parallel.For(0, 20000, i => SOLRALIXDebug.WriteLine(tag + " " + i));
+
+            string[] rows = ReadLog().Split('\n').Where(line => line.Contains(tag)).ToArray();
+            Assert.Equal(20000, rows.Distinct().Count());
+            Assert.Equal(20000, rows.Length);
+        }
+
+        [Fact]
         public void OldLogFilesAreDeletedAndLoggingGoesOn()
         {
             SOLRALIXDebug.WriteLine("before the clean-up");
