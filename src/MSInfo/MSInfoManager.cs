@@ -147,7 +147,7 @@ namespace MSLib.MSInfo
                 MakeXNSFile();
                 // regedit is started without waiting, so the registry import may not be done when
                 // this method returns.
-                Process.Start("regedit", "/S \"" + XnsPath + "\"");
+                Process.Start("regedit", "/S \"" + XnsPath + "\"")?.Dispose();
             }
             catch (Exception e)
             {

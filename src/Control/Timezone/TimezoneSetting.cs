@@ -67,6 +67,7 @@ namespace MSLib.Control.Timezone
             {
                 regkey.SetValue("DisableAutoDaylightTimeSet", 1);
             }
+            regkey.Close();
         }
 
         /// <summary>
@@ -87,6 +88,7 @@ namespace MSLib.Control.Timezone
             {
                 regkey.SetValue("DynamicDaylightTimeDisabled", 0);
             }
+            regkey.Close();
         }
         /// <summary>
         /// The time zone can only be set with SeTimeZonePrivilege enabled on the process token, so
