@@ -23,13 +23,13 @@ namespace MSLib.Network.Mail
         private static bool useSSL = false;													 // Use SSL
         private static string errorMessage = "";												   // Error에 대한 내용
         /// <summary>
-        /// Never assigned in the shown code; the credentials actually used come from id and
-        /// password when authentication is on.
+        /// Never assigned or read; the credentials actually used come from id and password when
+        /// authentication is on.
         /// </summary>
         private static ICredentialsByHost credential = CredentialCache.DefaultNetworkCredentials;
         private static string id = "";												  // Authentication의 ID
         private static string password = "";												// Authentication의 암호
-        private static bool useAthentication = false;										// Use Athentication
+        private static bool useAuthentication = false;										// Use Authentication
 
         public static string smtpServer { get; set; }
 
@@ -44,9 +44,9 @@ namespace MSLib.Network.Mail
             // Stored in the static property that the inner SendMail checks; a null or blank server
             // makes it return SMTP_SERVER_NOT_DEFINE.
             smtpServer = eMail.m_strSenderServer;
-            List<string> to = new List<string>(eMail.m_lstReceiver.Select<EmailReceiver, string>((EmailReceiver obj) => obj.m_strAddress));
+            List<string> to = new List<string>(eMail.m_lstReceiver.Select(obj => obj.m_strAddress));
 
-            List<string> cc = new List<string>(eMail.m_lstCC.Select<EmailCC, string>((EmailCC obj) => obj.m_strAddress));
+            List<string> cc = new List<string>(eMail.m_lstCC.Select(obj => obj.m_strAddress));
 
             // Only the value 1 turns authentication on. When it is off, the old id and password
             // stay in the fields but are not applied.
@@ -54,11 +54,11 @@ namespace MSLib.Network.Mail
             {
                 id = eMail.m_strSenderID;
                 password = eMail.m_strSenderPwd;
-                useAthentication = true;
+                useAuthentication = true;
             }
             else
             {
-                useAthentication = false;
+                useAuthentication = false;
             }
 
             string Description = "";
@@ -126,8 +126,8 @@ namespace MSLib.Network.Mail
             DateTime tLocal = TimeZone.CurrentTimeZone.ToLocalTime(eMail.m_tEventTime);
             string body = "";
 
-            // A test mail overwrites the caller's m_tEnd... the caller's m_tEventTime with the
-            // current local time and ignores the camera and event flags.
+            // A test mail overwrites the caller's m_tEventTime with the current local time and
+            // ignores the camera and event flags.
             if (test) 
             {
                 // 테스트 이벤트 메일 내용
@@ -169,7 +169,7 @@ namespace MSLib.Network.Mail
             // Port and SSL must be set before the inner SendMail, which reads them from the static
             // fields.
             port = eMail.m_nSMTPPort;
-            useSSL = (eMail.m_bUseSSL == 1 ? true : false);
+            useSSL = eMail.m_bUseSSL == 1;
 
             if (SendMail(eMail.m_strSenderAddr, to, cc, eMail.m_strSubject, body, AttachFilename, eMail.m_btEventImage, size) == EMAIL_RESULT.SUCCESS)
             {
@@ -217,7 +217,7 @@ namespace MSLib.Network.Mail
                     smtpClient.EnableSsl = false;
                 }
 
-                if (useAthentication == true)
+                if (useAuthentication == true)
                 {
                     // With authentication off, no Credentials are set, and UseDefaultCredentials
                     // is false in both branches, so the server sees no login.
