@@ -41,10 +41,10 @@ namespace MSLib.MSInfo
 
         public static bool IsExist()
         {
-            bool restult = false;
-            if (File.Exists(ClientInfoPath) == true) restult = true;
+            bool result = false;
+            if (File.Exists(ClientInfoPath) == true) result = true;
 
-            return restult;
+            return result;
         }
 
         /// <summary>
@@ -77,13 +77,13 @@ namespace MSLib.MSInfo
             System.Text.StringBuilder temp = new System.Text.StringBuilder(2000);
             // A missing file, section or key yields an empty string, so absence cannot be told
             // apart from a stored empty value.
-            int i = GetPrivateProfileString(Section, Key, "", temp, 2000, ClientInfoPath);
+            GetPrivateProfileString(Section, Key, "", temp, 2000, ClientInfoPath);
             return temp.ToString();
         }
         public static string IniReadValue(string Section, string Key, string avsPath)
         {
             System.Text.StringBuilder temp = new System.Text.StringBuilder(2000);
-            int i = GetPrivateProfileString(Section, Key, "", temp, 2000, avsPath);
+            GetPrivateProfileString(Section, Key, "", temp, 2000, avsPath);
             return temp.ToString();
         }
     }

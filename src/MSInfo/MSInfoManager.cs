@@ -188,8 +188,7 @@ namespace MSLib.MSInfo
                     // MasterPort in Install.ini is hexadecimal and is stored here as decimal.
                     // "1199" becomes 4505. Text that is not valid hex throws, and the install file
                     // is then left in place.
-                    string MasterPort = Convert.ToInt32(sMasterPort, 16).ToString();
-                    IniWriteValue(CommonSession, "MasterPort", MasterPort);
+                    IniWriteValue(CommonSession, "MasterPort", Convert.ToInt32(sMasterPort, 16).ToString());
                 }
 
                 //Install.ini 파일 Master 설정후 지워준다.
@@ -226,14 +225,14 @@ namespace MSLib.MSInfo
         public static string IniReadValue(string Section, string Key)
         {
             StringBuilder sbResult = new StringBuilder(2000);
-            int icbResult = GetPrivateProfileString(Section, Key, "", sbResult, 2000, MSInfoPath);
+            GetPrivateProfileString(Section, Key, "", sbResult, 2000, MSInfoPath);
             return sbResult.ToString();
         }
 
         public static string IniReadValue(string Section, string Key, string avsPath)
         {
             StringBuilder sbResult = new StringBuilder(2000);
-            int icbResult = GetPrivateProfileString(Section, Key, "", sbResult, 2000, avsPath);
+            GetPrivateProfileString(Section, Key, "", sbResult, 2000, avsPath);
             return sbResult.ToString();
         }
 
@@ -242,16 +241,16 @@ namespace MSLib.MSInfo
         /// </summary>
         public static double ToDouble(string value)
         {
-            double _Value = 0;
-            double.TryParse(value, out _Value);
-            return _Value;
+            double result = 0;
+            double.TryParse(value, out result);
+            return result;
         }
 
         /// <summary>
         /// Reads ServerRoot from the Apache 2.2.17 registry key. It returns "" when the key is
         /// missing or an error occurs.
         /// </summary>
-        private static string GetApachPath()
+        private static string GetApachePath()
         {
             try
             {
@@ -272,7 +271,7 @@ namespace MSLib.MSInfo
         //Info.ini파일의 Key값을 생성한다.
         private static void MakeInfoFile()
         {
-            IniWriteValue(CommonSession, "ApachePath", GetApachPath());
+            IniWriteValue(CommonSession, "ApachePath", GetApachePath());
             IniWriteValue(CommonSession, "BackupChannel", "1");
             IniWriteValue(CommonSession, "DBVersion", "MS_MASTER");
             IniWriteValue(CommonSession, "HealthCheckCycle", "10");
@@ -328,7 +327,7 @@ namespace MSLib.MSInfo
         {
             // These defaults should match MakeInfoFile. Any key added there needs a matching line
             // here, or existing installs will never receive it.
-            IniCheckValue(CommonSession, "ApachePath", GetApachPath());
+            IniCheckValue(CommonSession, "ApachePath", GetApachePath());
             IniCheckValue(CommonSession, "BackupChannel", "1");
             IniCheckValue(CommonSession, "DBVersion", "MS_MASTER");
             IniCheckValue(CommonSession, "HealthCheckCycle", "10");
