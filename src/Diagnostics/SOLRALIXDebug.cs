@@ -13,12 +13,12 @@ namespace MSLib.Diagnostics
     public static class SOLRALIXDebug
     {
 
-        private const int FLUSH_PERIOD = 10000;
-        private const int CHECK_PERIOD = 20000;
-        static private System.Threading.Timer flushTimer = null;
-        static private System.Threading.Timer checkTimer = null;
+        private const int ENOUGH_PERIOD = 10000;
+        private const int ROLLING_PERIOD = 20000;
+        static private System.Threading.Timer enoughTimer = null;
+        static private System.Threading.Timer rollingTimer = null;
         static private DirectoryInfo dirInfo = null;
-        static private Queue<string> m_nqueue = null;
+        static private Queue<string> m_queue = null;
 
         private static readonly ILog normalLogger;
 
@@ -27,13 +27,12 @@ namespace MSLib.Diagnostics
 
         static SOLRALIXDebug()
         {
-            flushTimer = null;
-            checkTimer = null;
+            enoughTimer = null;
+            rollingTimer = null;
             dirInfo=null;
-            m_nqueue = null;
+            m_queue = null;
             DebugLevel = Level._5;
-            int pid = Process.GetCurrentProcess().Id;
-            PID = pid;
+            PID = Process.GetCurrentProcess().Id;
 
             string strProcess = Process.GetCurrentProcess().ToString();
 
@@ -65,14 +64,14 @@ namespace MSLib.Diagnostics
 
             InitLogSystem(logName);
 
-            flushTimer = new Timer(LogEnoughTimer);
-            checkTimer = new Timer(LogRollingTimer);
-            flushTimer.Change(0, FLUSH_PERIOD);
-            checkTimer.Change(0, CHECK_PERIOD);
+            enoughTimer = new Timer(LogEnoughTimer);
+            rollingTimer = new Timer(LogRollingTimer);
+            enoughTimer.Change(0, ENOUGH_PERIOD);
+            rollingTimer.Change(0, ROLLING_PERIOD);
 
             dirInfo = new DirectoryInfo(MSInfoManager.Path + "Log/Repository");
 
-            m_nqueue = new Queue<string>();
+            m_queue = new Queue<string>();
 
         }
 
@@ -83,9 +82,9 @@ namespace MSLib.Diagnostics
             temp = SetLogData(temp);
 
             // The timers log from pool threads, so the queue is shared
-            lock (m_nqueue)
+            lock (m_queue)
             {
-                m_nqueue.Enqueue(temp);
+                m_queue.Enqueue(temp);
                 Log4netWrite();
             }
         }
@@ -102,9 +101,9 @@ namespace MSLib.Diagnostics
             string value = "";
             try
             {
-                while (m_nqueue.Count > 0)
+                while (m_queue.Count > 0)
                 {
-                    value = m_nqueue.Dequeue();
+                    value = m_queue.Dequeue();
                     normalLogger.Debug(value);
                 }
 
@@ -149,8 +148,7 @@ namespace MSLib.Diagnostics
                             category = m.Groups["category"].Value;
                             subcategory = m.Groups["subcategory"].Value;
                             subsubcategory = m.Groups["subsubcategory"].Value;
-                            string min_msg = m.Groups["msg"].Value;
-                            msg = min_msg.TrimEnd(new char[] { '\r', '\n' });
+                            msg = m.Groups["msg"].Value.TrimEnd(new char[] { '\r', '\n' });
                             return string.Format("{0}\t{1}\t{2}\t{3}.{4}.{5}\t{6}\t{7}", level, date, time, 
                                                                category, subcategory, subsubcategory, pid, msg);
                         }
@@ -165,8 +163,7 @@ namespace MSLib.Diagnostics
                                 category = m2.Groups["category"].Value;
                                 subcategory = m2.Groups["subcategory"].Value;
                                 subsubcategory = m2.Groups["subsubcategory"].Value;
-                                string min_msg = m2.Groups["msg"].Value;
-                                msg = min_msg.TrimEnd(new char[] { '\r', '\n' });
+                                msg = m2.Groups["msg"].Value.TrimEnd(new char[] { '\r', '\n' });
                                 return string.Format("{0}\t{1}\t{2}.{3}.{4}\t{5}\t{6}", level, time, category,
                                                                 subcategory, subsubcategory, pid, msg);
 
@@ -248,8 +245,8 @@ namespace MSLib.Diagnostics
         private static void LogRollingTimer(object sender)
         {
             int days = 0;
-            string tt = MSInfoManager.IniReadValue(MSInfoManager.CommonSession, "LogSaveDays");
-            if (!Int32.TryParse(tt, out days))
+            string strDays = MSInfoManager.IniReadValue(MSInfoManager.CommonSession, "LogSaveDays");
+            if (!Int32.TryParse(strDays, out days))
             {
                 days = 30;
             }
@@ -273,7 +270,7 @@ namespace MSLib.Diagnostics
             catch (Exception e)
             {
                 WriteLine(string.Format("### MSLib::SOLRALIXDebug  LogRollingTimer() - " + e.Message), "NULL", "NULL", Level._2);
-                checkTimer.Change(CHECK_PERIOD, 12 * 60 * 60 * 1000);
+                rollingTimer.Change(ROLLING_PERIOD, 12 * 60 * 60 * 1000);
             }
 
         }
@@ -304,7 +301,7 @@ namespace MSLib.Diagnostics
             catch (Exception e)
             {
                 WriteLine(string.Format("### MSLib::SOLRALIXDebug  LogEnoughTimer() - " + e.Message), "NULL", "NULL", Level._2);
-                flushTimer.Change(FLUSH_PERIOD, 12 * 60 * 60 * 1000);
+                enoughTimer.Change(ENOUGH_PERIOD, 12 * 60 * 60 * 1000);
             }
 
         }
@@ -319,8 +316,8 @@ namespace MSLib.Diagnostics
                 string str = driveInfo.RootDirectory.Name.Substring(0, 2);
                 if (drive.ToLower() == str.ToLower())
                 {
-                    long freceSpace = driveInfo.AvailableFreeSpace;
-                    if (freceSpace / 1024 / 1024 / 1024 > 2)
+                    long freeSpace = driveInfo.AvailableFreeSpace;
+                    if (freeSpace / 1024 / 1024 / 1024 > 2)
                         return true;
                     else
                         return false;
