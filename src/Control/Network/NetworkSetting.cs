@@ -25,12 +25,11 @@ namespace MSLib.Control.Network
         {
             try
             {
-                string path = MSInfoManager.Path;
-                bool bFlag = false;
+                bool bFoundIp = false;
 
                 ProcessStartInfo psi = new ProcessStartInfo();
 
-                psi.FileName = path + @"Bin\Service\nicInfo.bat";
+                psi.FileName = MSInfoManager.Path + @"Bin\Service\nicInfo.bat";
 
                 psi.UseShellExecute = false;
                 psi.RedirectStandardOutput = true;
@@ -70,9 +69,9 @@ namespace MSLib.Control.Network
                                 }
                                 else if (info[i].Contains("IPv4 Address"))
                                 {
-                                    if (!bFlag)
+                                    if (!bFoundIp)
                                     {
-                                        bFlag = true;
+                                        bFoundIp = true;
                                         ip_address = info[i].Replace("IPv4 Address", "").Replace("(Preferred)", "").Replace(" ", "");
                                         i++;
                                         if (info[i].Contains("Subnet Mask"))
@@ -92,8 +91,7 @@ namespace MSLib.Control.Network
                                     {
                                         i++;
                                         dns2 = info[i].Replace(" ", "");
-                                        string val = dns2.Replace(".", "");
-                                        Convert.ToInt64(val);
+                                        Convert.ToInt64(dns2.Replace(".", ""));
                                     }
                                     catch
                                     {
@@ -153,20 +151,20 @@ namespace MSLib.Control.Network
                 using (StreamReader sr = p.StandardOutput) // テキスト出力リダイレクト先ストリーム
                 {
                     // プロセスの標準出力を最後まで読み、終了を待つ
-                    var vv = sr.ReadToEnd();
+                    sr.ReadToEnd();
                 }
 
                 // DNS
-                string[] network2 = dns.Replace(" ", "").Split(',');
-                if (!IsSafeArgument(network2[0])) return false;
-                psi.Arguments = string.Format("interface ip set dns \"{0}\" static {1}", source, network2[0]);
+                string[] dnsServers = dns.Replace(" ", "").Split(',');
+                if (!IsSafeArgument(dnsServers[0])) return false;
+                psi.Arguments = string.Format("interface ip set dns \"{0}\" static {1}", source, dnsServers[0]);
 
                 // セカンダリDNSの設定を行う
                 using (Process p = Process.Start(psi)) p.StandardOutput.ReadToEnd();
-                if (network2.Length >= 2)
+                if (dnsServers.Length >= 2)
                 {
-                    if (!IsSafeArgument(network2[1])) return false;
-                    psi.Arguments = string.Format("interface ip add dns \"{0}\" {1}", source, network2[1]);
+                    if (!IsSafeArgument(dnsServers[1])) return false;
+                    psi.Arguments = string.Format("interface ip add dns \"{0}\" {1}", source, dnsServers[1]);
                     using (Process p = Process.Start(psi)) p.StandardOutput.ReadToEnd();
                 }
 
@@ -198,12 +196,11 @@ namespace MSLib.Control.Network
         {
             try
             {
-                string path = MSInfoManager.Path;
                 string interface_name = "";
 
                 ProcessStartInfo psi = new ProcessStartInfo();
 
-                psi.FileName = path + @"Bin\Service\nicInfo.bat";
+                psi.FileName = MSInfoManager.Path + @"Bin\Service\nicInfo.bat";
 
                 psi.UseShellExecute = false;
                 psi.RedirectStandardOutput = true;

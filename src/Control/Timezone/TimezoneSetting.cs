@@ -45,7 +45,7 @@ namespace MSLib.Control.Timezone
             Int32 disableprivs,
             [MarshalAs(UnmanagedType.Struct)] ref TOKEN_PRIVILEGE Newstate,
             Int32 bufferlength,
-            Int32 PreivousState,
+            Int32 PreviousState,
             Int32 Returnlength);
 
         /// <summary>
@@ -181,15 +181,14 @@ namespace MSLib.Control.Timezone
             try
             {
                 Int32 tokenhandle = 0;
-                Int32 result = 0;
                 TOKEN_PRIVILEGE TP = new TOKEN_PRIVILEGE();
                 LUID luid = new LUID();
 
                 //// get the process token
-                result = OpenProcessToken(GetCurrentProcess(), TOKEN_ADJUST_PRIVILEGES | TOKEN_QUERY, ref tokenhandle);
+                OpenProcessToken(GetCurrentProcess(), TOKEN_ADJUST_PRIVILEGES | TOKEN_QUERY, ref tokenhandle);
 
                 // get the LUID for the privilege
-                result = LookupPrivilegeValue(null, privilege, ref luid);
+                LookupPrivilegeValue(null, privilege, ref luid);
 
                 // one privilege to set    
                 TP.PrivilegeCount = 1;
@@ -198,7 +197,7 @@ namespace MSLib.Control.Timezone
                 TP.Privilege.Luid = luid;
 
                 ////enable the privilege
-                result = AdjustTokenPrivileges(tokenhandle, 0, ref TP, 1024, 0, 0);
+                AdjustTokenPrivileges(tokenhandle, 0, ref TP, 1024, 0, 0);
                 
                 return true;
             }
@@ -213,15 +212,14 @@ namespace MSLib.Control.Timezone
             try
             {
                 Int32 tokenhandle = 0;
-                Int32 result = 0;
                 TOKEN_PRIVILEGE TP = new TOKEN_PRIVILEGE();
                 LUID luid = new LUID();
 
                 //// get the process token
-                result = OpenProcessToken(GetCurrentProcess(), TOKEN_ADJUST_PRIVILEGES | TOKEN_QUERY, ref tokenhandle);
+                OpenProcessToken(GetCurrentProcess(), TOKEN_ADJUST_PRIVILEGES | TOKEN_QUERY, ref tokenhandle);
 
                 // get the LUID for the privilege
-                result = LookupPrivilegeValue(null, privilege, ref luid);
+                LookupPrivilegeValue(null, privilege, ref luid);
 
                 // one privilege to set    
                 TP.PrivilegeCount = 1;
@@ -229,7 +227,7 @@ namespace MSLib.Control.Timezone
                 TP.Privilege.Luid = luid;
 
                 // disable the privilege
-                result = AdjustTokenPrivileges(tokenhandle, 0, ref TP, 1024, 0, 0);
+                AdjustTokenPrivileges(tokenhandle, 0, ref TP, 1024, 0, 0);
 
                 return true;
             }

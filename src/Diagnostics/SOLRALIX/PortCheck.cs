@@ -19,13 +19,11 @@ namespace MSLib.Diagnostics.SOLRALIX
         /// </summary>
         public static bool CheckTcp(int port)
         {
-            List<int> result = GetTcpPort();
-            return result.Contains(port);
+            return GetTcpPort().Contains(port);
         }
         public static bool CheckUdp(int port)
         {
-            List<int> result = GetUdpPort();
-            return result.Contains(port);
+            return GetUdpPort().Contains(port);
         }
 
         /// <summary>
